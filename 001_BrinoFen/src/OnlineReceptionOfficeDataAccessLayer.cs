@@ -70,7 +70,7 @@ namespace BrinoFen
                         {
                             // Id and Code both come from LpuCode, and FullName and ShortName both
                             // come from LpuName. For the label, a zero HasSchedule wins over
-                            // NoInternet, and only NoInternet equal to 1 sets NoInet.
+                            // NoInternet, and only NoInternet equal to 1 sets NoInternetTalons.
                             lpuInfo.Add(new LpuInfo
                             {
                                 Id = reader.GetValueOrDefault<int>("LpuCode"),
@@ -83,10 +83,10 @@ namespace BrinoFen
                                 ContactInfo = reader.GetValueOrDefault<string>("Contacts"),
                                 Kind = (LpuInfo.LpuKind)reader.GetValueOrDefault<int>("LpuKind"),
                                 Label =  reader.GetValueOrDefault<int>("HasSchedule") == 0
-                                        ? LpuInfo.LpuLabels.NoFreeTalons
-                                        : reader.GetValueOrDefault<int>("NoInternet") == 1 ? LpuInfo.LpuLabels.NoInet
-                                              : LpuInfo.LpuLabels.Simple,
-                                IsCreateAmbCard = reader.GetValueOrDefault<byte>("IsCreateAmbCard") == 1 ? LpuInfo.CreateTimeCard.Created : LpuInfo.CreateTimeCard.Dont
+                                        ? LpuInfo.LpuLabels.NoStaffAvailableForVisit
+                                        : reader.GetValueOrDefault<int>("NoInternet") == 1 ? LpuInfo.LpuLabels.NoInternetTalons
+                                              : LpuInfo.LpuLabels.Normal,
+                                IsCreateAmbCard = reader.GetValueOrDefault<byte>("IsCreateAmbCard") == 1 ? LpuInfo.CreateTimeCard.Normal : LpuInfo.CreateTimeCard.NotAvailable
                             });
                         }
 
@@ -133,8 +133,8 @@ namespace BrinoFen
                                 ContactInfo = reader.GetValueOrDefault<string>("Contacts"),
                                 Kind = (LpuInfo.LpuKind)reader.GetValueOrDefault<int>("LpuKind"),
                                 IsCreateAmbCard = reader.GetValueOrDefault<byte>("IsCreateAmbCard") == 1
-                                ? LpuInfo.CreateTimeCard.Created
-                                : LpuInfo.CreateTimeCard.Dont
+                                ? LpuInfo.CreateTimeCard.Normal
+                                : LpuInfo.CreateTimeCard.NotAvailable
 
                             };
 
@@ -459,8 +459,8 @@ namespace BrinoFen
                         person.Status = new Status
                         {
                             Code = reader.GetValueOrDefault<byte>("Surrogate") == 1
-                                                ? PatientInfo.StateBan.Blocked
-                                                : PatientInfo.StateBan.CanSignIn
+                                                ? PatientInfo.StateBan.RecordBan
+                                                : PatientInfo.StateBan.Normal
                         };
 
                         person.LpuListAvailable = new List<Lpu>();
@@ -1088,14 +1088,14 @@ namespace BrinoFen
 
                                 // The Status text is compared with the enum member names, so the
                                 // comparison is exact and case-sensitive. Any other text,
-                                // including NULL, becomes None.
+                                // including NULL, becomes Registered.
                                 homeCallInfo.Status = reader.GetValueOrDefault<string>("Status") == Enums.StatusHomeCall.Canceled.ToString()
                                            ? Enums.StatusHomeCall.Canceled
                                            : reader.GetValueOrDefault<string>("Status") == Enums.StatusHomeCall.MovedToEmergency.ToString()
                                               ? Enums.StatusHomeCall.MovedToEmergency
                                               : reader.GetValueOrDefault<string>("Status") == Enums.StatusHomeCall.MovedToAmbulance.ToString()
                                                  ? Enums.StatusHomeCall.MovedToAmbulance
-                                                 : Enums.StatusHomeCall.None;
+                                                 : Enums.StatusHomeCall.Registered;
 
                                 resultList.Add(homeCallInfo);
                             }
