@@ -186,18 +186,18 @@ namespace Tests
             {
                 LpuId = 1, StaffId = "D101", Date = DateTime.Today.AddDays(2), PatientPolicyNumber = "7700000000000001",
                 PatientDocumentNumber = "4510123456", PatientBirthday = new DateTime(1980, 5, 17),
-                Additions = new HomeCallAdditions { Address = "ул. Ленина, 10", City = "Москва", Reason = "кашель" }
+                Additions = new HomeCallAdditions { Address = "ул. Ленина, 10", City = "Москва", Reason = Guid.NewGuid().ToString() }
             };
             var created = _service.CreateHomeCall(Pass, request);
             Assert.Equal(StatusQuery.OK, created.Status);
 
-            HomeCallInfo call = HomeCalls().Single(c => c.Date == request.Date && c.Additions.Address.Contains("кашель"));
+            HomeCallInfo call = HomeCalls().Single(c => c.Date == request.Date && c.Additions.Address.Contains(request.Additions.Reason));
             Assert.Equal(Enums.StatusHomeCall.Registered, call.Status);
             Assert.Equal("501-1", call.Patient.Id);
 
             var delete = new DeleteHomeCallRequest { Id = created.Content.Id, RejectReason = "выздоровел" };
             Assert.Equal(StatusQuery.OK, _service.DeleteHomeCall(Pass, delete).Status);
-            Assert.Equal(Enums.StatusHomeCall.Canceled, HomeCalls().Single(c => c.Date == request.Date && c.Additions.Address.Contains("кашель")).Status);
+            Assert.Equal(Enums.StatusHomeCall.Canceled, HomeCalls().Single(c => c.Date == request.Date && c.Additions.Address.Contains(request.Additions.Reason)).Status);
             Assert.Equal(StatusQuery.NO, _service.DeleteHomeCall(Pass, delete).Status);
         }
 
