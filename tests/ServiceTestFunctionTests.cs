@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("database")]
     public class ServiceTestFunctionTests
     {
         [Fact]
@@ -18,6 +19,8 @@ namespace Tests
         [Fact]
         public void TestSaysNoWithTheCauseWhenADatabaseIsMissing()
         {
+            Execute("DROP DATABASE IF EXISTS \"OMS_away\"");
+            Execute("SELECT pg_terminate_backend(pid) FROM pg_stat_activity WHERE datname = 'OMS'");
             Execute("ALTER DATABASE \"OMS\" RENAME TO \"OMS_away\"");
             try
             {
