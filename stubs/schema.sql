@@ -373,3 +373,182 @@ LANGUAGE sql AS $$
     FROM home_duty h JOIN post p USING (post_code) JOIN lpu l ON l.lpu_code = h.lpu_code
     WHERE h.lpu_code = lpuid AND h.duty_date BETWEEN dateStart::date AND dateEnd::date
     ORDER BY h.duty_date, h.from_time $$;
+
+-- Referrals, waiting list and telecon requests ----------------------------------------------------
+
+-- States as the service's enums number them: referral New 0, Distributed 1, Canceled 2; wait New 0,
+-- Canceled 1, Activated 3; telecon request Pending 0, Declined 1, Accepted 2.
+CREATE TABLE referral (
+    id serial PRIMARY KEY, lpu_code int REFERENCES lpu, staff_id int, target_lpu_code int REFERENCES lpu,
+    type int NOT NULL, specialization_id int, patient_counter bigint, patient_lpu_in int, mkb text,
+    reason text, source_lpu_card_number text, social_status_id int, benefit_id int, state int NOT NULL DEFAULT 0,
+    state_cause text, reject_reason text, appointment_id bigint, created_date timestamp NOT NULL DEFAULT now()::timestamp(0),
+    FOREIGN KEY (patient_counter, patient_lpu_in) REFERENCES patient);
+
+CREATE TABLE wait (
+    id serial PRIMARY KEY, lpu_code int REFERENCES lpu, patient_counter bigint, patient_lpu_in int,
+    date_from timestamp, date_till timestamp, time_from timestamp, time_till timestamp, specialization_id int,
+    staff_id int, weekdays text NOT NULL DEFAULT '', state int NOT NULL DEFAULT 0, reject_reason text,
+    appointment_id bigint, FOREIGN KEY (patient_counter, patient_lpu_in) REFERENCES patient);
+
+CREATE TABLE telecon_request (
+    id serial PRIMARY KEY, telecon_id int NOT NULL, staff_code text, staff_lpu_code int, name text, description text,
+    date_from timestamp, date_till timestamp, time_from timestamp, time_till timestamp,
+    target_lpu_code int REFERENCES lpu, target_specialization_id int, target_staff_code text, reject_reason text,
+    is_urgent boolean NOT NULL DEFAULT false, state int NOT NULL DEFAULT 0, registered_at timestamp NOT NULL);
+
+-- Telecon requests are made by other systems; these are samples.
+INSERT INTO telecon_request (telecon_id, staff_code, staff_lpu_code, name, description, date_from, date_till,
+                             time_from, time_till, target_lpu_code, target_specialization_id, target_staff_code,
+                             is_urgent, registered_at)
+VALUES (7001, 'R-17', 4, 'Консультация дерматолога', 'Сыпь неясного генеза', current_date + 2, current_date + 9,
+        current_date + time '10:00', current_date + time '12:00', 1, 27, 'D101', true, current_date - 1),
+       (7002, 'R-18', 4, 'Консультация терапевта', 'Повторная консультация', current_date + 3, current_date + 10,
+        current_date + time '14:00', current_date + time '16:00', 1, 27, NULL, false, current_date - 40);
+
+CREATE FUNCTION spec_name(specializationId int) RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT post_name FROM post WHERE spec_code = specializationId ORDER BY post_code LIMIT 1 $$;
+
+CREATE VIEW referral_row AS
+    SELECT r.id AS Id, r.staff_id AS StaffId, r.lpu_code AS LpuCode, l.lpu_name AS LpuName,
+           r.target_lpu_code AS TargetLpuCode, t.lpu_name AS TargetLpuName, r.specialization_id AS SpecializationId,
+           spec_name(r.specialization_id) AS SpecializationName, r.type AS Type, r.reason AS Reason, r.mkb AS MKB,
+           r.benefit_id AS BenefitId, r.source_lpu_card_number AS SourceLpuCardNumber,
+           r.social_status_id AS SocialStatusId, p.counter AS PersonCounter, p.lpu_in AS PersonLpuIn,
+           p.first_name AS PersonFirstName, p.last_name AS PersonLastName, p.middle_name AS PersonMiddleName,
+           p.birth_date::timestamp AS PersonBirthDate, r.state AS State, r.state_cause AS StateCause,
+           r.reject_reason AS RejectReason, r.appointment_id AS AppointmentId, r.created_date AS CreatedDate
+    FROM referral r JOIN lpu l ON l.lpu_code = r.lpu_code JOIN lpu t ON t.lpu_code = r.target_lpu_code
+         JOIN patient p ON p.counter = r.patient_counter AND p.lpu_in = r.patient_lpu_in;
+
+CREATE FUNCTION oc_GetReferralsByLpu(lpuid int, dateStart timestamp, dateEnd timestamp)
+RETURNS SETOF referral_row LANGUAGE sql AS $$
+    SELECT * FROM referral_row r
+    WHERE lpuid IN (r.LpuCode, r.TargetLpuCode) AND r.CreatedDate BETWEEN dateStart AND dateEnd ORDER BY r.Id $$;
+
+CREATE FUNCTION oc_GetReferral(id int) RETURNS SETOF referral_row LANGUAGE sql AS $$
+    SELECT * FROM referral_row r WHERE r.Id = $1 $$;
+
+CREATE FUNCTION oc_CreateReferral(lpuid int, staffId int, targetLpuId int, type int, targetSpecializationId int,
+                                  PatientPolicyNumber text, PatientDocumentNumber bigint, PatientBirthday timestamp,
+                                  mkb text DEFAULT NULL, reason text DEFAULT NULL,
+                                  sourceLpuCardNumber text DEFAULT NULL, socialStatusId int DEFAULT 0,
+                                  benefitId int DEFAULT 0)
+RETURNS TABLE (Id int) LANGUAGE plpgsql AS $$
+DECLARE p patient;
+BEGIN
+    SELECT * INTO p FROM find_patient(PatientBirthday::date, PatientDocumentNumber, PatientPolicyNumber);
+    IF NOT FOUND THEN
+        RAISE EXCEPTION '1002;@PatientDocumentNumber;oc_CreateReferral;patient not found;patientNotFound';
+    END IF;
+    RETURN QUERY
+    INSERT INTO referral (lpu_code, staff_id, target_lpu_code, type, specialization_id, patient_counter,
+                          patient_lpu_in, mkb, reason, source_lpu_card_number, social_status_id, benefit_id)
+    VALUES (lpuid, staffId, targetLpuId, oc_CreateReferral.type, targetSpecializationId, p.counter, p.lpu_in,
+            oc_CreateReferral.mkb, oc_CreateReferral.reason, sourceLpuCardNumber, socialStatusId, benefitId)
+    RETURNING referral.id;
+END $$;
+
+-- A referral still New goes to the given state; otherwise Result is false with the reason.
+CREATE FUNCTION change_referral(referralId int, newState int, cause text, appointmentId bigint)
+RETURNS TABLE (Result boolean, Reason text) LANGUAGE plpgsql AS $$
+DECLARE current int;
+BEGIN
+    SELECT state INTO current FROM referral WHERE referral.id = referralId FOR UPDATE;
+    IF NOT FOUND THEN
+        RETURN QUERY SELECT false, 'Направление не найдено';
+    ELSIF current <> 0 THEN
+        RETURN QUERY SELECT false, 'Направление уже обработано';
+    ELSE
+        UPDATE referral SET state = newState, state_cause = cause, reject_reason = cause,
+                            appointment_id = coalesce(appointmentId, referral.appointment_id)
+        WHERE referral.id = referralId;
+        RETURN QUERY SELECT true, NULL::text;
+    END IF;
+END $$;
+
+CREATE FUNCTION oc_DeclineReferral(id int, rejectReason text DEFAULT NULL)
+RETURNS TABLE (Result boolean, Reason text) LANGUAGE sql AS $$ SELECT * FROM change_referral($1, 2, $2, NULL) $$;
+
+CREATE FUNCTION oc_DistributeReferral(id int, appointmentId bigint)
+RETURNS TABLE (Result boolean, Reason text) LANGUAGE sql AS $$ SELECT * FROM change_referral($1, 1, NULL, $2) $$;
+
+CREATE FUNCTION oc_GetAppointmentsByLpu(lpuid int, dateStart timestamp, dateEnd timestamp)
+RETURNS SETOF appointment_row LANGUAGE sql AS $$
+    SELECT * FROM appointment_row r WHERE r.LpuCode = lpuid AND r.TimeBegin BETWEEN dateStart AND dateEnd
+    ORDER BY r.TimeBegin $$;
+
+CREATE FUNCTION oc_CreateWait(lpuid int, PatientPolicyNumber text, PatientDocumentNumber bigint,
+                              PatientBirthday timestamp, dateFrom timestamp, dateTill timestamp, timeFrom timestamp,
+                              timeTill timestamp, specializationId int, staffId int, weekdays text DEFAULT '')
+RETURNS TABLE (Id int) LANGUAGE plpgsql AS $$
+DECLARE p patient;
+BEGIN
+    SELECT * INTO p FROM find_patient(PatientBirthday::date, PatientDocumentNumber, PatientPolicyNumber);
+    IF NOT FOUND THEN
+        RAISE EXCEPTION '1002;@PatientDocumentNumber;oc_CreateWait;patient not found;patientNotFound';
+    END IF;
+    RETURN QUERY
+    INSERT INTO wait (lpu_code, patient_counter, patient_lpu_in, date_from, date_till, time_from, time_till,
+                      specialization_id, staff_id, weekdays)
+    VALUES (lpuid, p.counter, p.lpu_in, dateFrom, dateTill, timeFrom, timeTill, specializationId, staffId,
+            oc_CreateWait.weekdays)
+    RETURNING wait.id;
+END $$;
+
+CREATE FUNCTION oc_GetWaitsByLpu(lpuid int, dateStart timestamp, dateEnd timestamp)
+RETURNS TABLE (Id int, PersonCounter bigint, PersonLpuIn int, PersonFirstName text, PersonLastName text,
+               PersonMiddleName text, PersonBirthDate timestamp, DateFrom timestamp, DateTill timestamp,
+               TimeFrom timestamp, TimeTill timestamp, SpecializationId int, SpecializationName text, StaffId int,
+               Weekdays text, AppointmentId bigint, State int)
+LANGUAGE sql AS $$
+    SELECT w.id, p.counter, p.lpu_in, p.first_name, p.last_name, p.middle_name, p.birth_date, w.date_from,
+           w.date_till, w.time_from, w.time_till, w.specialization_id, spec_name(w.specialization_id), w.staff_id,
+           w.weekdays, w.appointment_id, w.state
+    FROM wait w JOIN patient p ON p.counter = w.patient_counter AND p.lpu_in = w.patient_lpu_in
+    WHERE w.lpu_code = lpuid AND w.date_from <= dateEnd AND w.date_till >= dateStart ORDER BY w.id $$;
+
+CREATE FUNCTION oc_DeleteWait(id int, rejectReason text DEFAULT NULL) RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE wait SET state = 1, reject_reason = rejectReason WHERE wait.id = oc_DeleteWait.id;
+    IF NOT FOUND THEN
+        RAISE EXCEPTION '1002;@id;oc_DeleteWait;wait not found;waitNotFound';
+    END IF;
+END $$;
+
+CREATE FUNCTION oc_ActivateWait(id int, appointmentId bigint) RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE wait SET state = 3, appointment_id = appointmentId WHERE wait.id = oc_ActivateWait.id;
+    IF NOT FOUND THEN
+        RAISE EXCEPTION '1002;@id;oc_ActivateWait;wait not found;waitNotFound';
+    END IF;
+END $$;
+
+CREATE FUNCTION oc_GetTeleconRequestsByLpu(lpuid int, dateStart timestamp, dateEnd timestamp)
+RETURNS TABLE (Id int, TeleconId int, StaffCode text, StaffLpuCode int, Name text, Description text,
+               DateFrom timestamp, DateTill timestamp, TimeFrom timestamp, TimeTill timestamp, TargetLpuCode int,
+               TargetLpuName text, TargetSpecializationId int, TargetSpecializationName text,
+               TargetStaffCode text, RejectReason text, IsUrgent boolean, State int, RegisteredAt timestamp)
+LANGUAGE sql AS $$
+    SELECT t.id, t.telecon_id, t.staff_code, t.staff_lpu_code, t.name, t.description, t.date_from, t.date_till,
+           t.time_from, t.time_till, t.target_lpu_code, l.lpu_name, t.target_specialization_id,
+           spec_name(t.target_specialization_id), t.target_staff_code, t.reject_reason, t.is_urgent, t.state,
+           t.registered_at
+    FROM telecon_request t JOIN lpu l ON l.lpu_code = t.target_lpu_code
+    WHERE t.target_lpu_code = lpuid AND t.registered_at BETWEEN dateStart AND dateEnd ORDER BY t.id $$;
+
+CREATE FUNCTION oc_AcceptTeleconRequest(id int) RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE telecon_request SET state = 2 WHERE telecon_request.id = oc_AcceptTeleconRequest.id;
+    IF NOT FOUND THEN
+        RAISE EXCEPTION '1002;@id;oc_AcceptTeleconRequest;telecon request not found;teleconRequestNotFound';
+    END IF;
+END $$;
+
+CREATE FUNCTION oc_DeclineTeleconRequest(id int, reason text DEFAULT NULL) RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE telecon_request SET state = 1, reject_reason = reason WHERE telecon_request.id = oc_DeclineTeleconRequest.id;
+    IF NOT FOUND THEN
+        RAISE EXCEPTION '1002;@id;oc_DeclineTeleconRequest;telecon request not found;teleconRequestNotFound';
+    END IF;
+END $$;

@@ -5,6 +5,7 @@ using System.Configuration;
 using LorneTra.GeneralScope.DB;
 using LorneTra.GeneralScope;
 using System.Data;
+using System.Linq;
 
 namespace BrinoFen
 {
@@ -899,14 +900,34 @@ namespace BrinoFen
             }
         }
 
-        /// <summary>
-        /// Returns an empty list without touching the database, so the catch block never runs.
-        /// </summary>
         public List<Referral> GetReferralsByLpu(string lpuid, DateTime dateStart, DateTime dateEnd)
         {
+            _log.Info("[Get Referrals By Lpu]");
+            _log.InfoFormat("lpuid:{0}, dateStart: {1}, dateEnd: {2}", lpuid, dateStart, dateEnd);
+
+            List<Referral> resultList = new List<Referral>();
+
             try
             {
-                return new List<Referral>();
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_GetReferralsByLpu"))
+                    {
+                        conn.Open();
+
+                        cmd.Parameters.AddWithValue("@lpuid", lpuid);
+                        cmd.Parameters.AddWithValue("@dateStart", dateStart);
+                        cmd.Parameters.AddWithValue("@dateEnd", dateEnd);
+
+                        SqlDataReader reader = cmd.ExecuteReader();
+                        while (reader.Read())
+                        {
+                            resultList.Add(GetReferralFromReader(reader));
+                        }
+                    }
+                }
+
+                return resultList;
             }
             catch (SqlException ex)
             {
@@ -916,13 +937,29 @@ namespace BrinoFen
         }
 
         /// <summary>
-        /// Returns a new empty Referral for any id, without a database call.
+        /// Returns null for an unknown id.
         /// </summary>
         public Referral GetReferral(string id)
         {
+            _log.Info("[Get Referral]");
+            _log.InfoFormat("id:{0}", id);
+
             try
             {
-                return new Referral();
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_GetReferral"))
+                    {
+                        conn.Open();
+                        cmd.Parameters.AddWithValue("@id", id);
+
+                        SqlDataReader reader = cmd.ExecuteReader();
+                        if (!reader.Read())
+                            return null;
+
+                        return GetReferralFromReader(reader);
+                    }
+                }
             }
             catch (SqlException ex)
             {
@@ -931,11 +968,107 @@ namespace BrinoFen
             }
         }
 
+        /// <summary>
+        /// A shared row mapper for referral result sets. Appointment is filled only once the
+        /// referral has been distributed.
+        /// </summary>
+        private static Referral GetReferralFromReader(SqlDataReader reader)
+        {
+            var referral = new Referral
+            {
+                Id = reader.GetValueOrDefault<int>("Id").ToString(),
+                Staff = new MedicalStaffInfo
+                {
+                    Code = reader.GetValueOrDefault<int>("StaffId").ToString(),
+                    Lpu = new LpuInfo
+                    {
+                        Id = reader.GetValueOrDefault<int>("LpuCode"),
+                        Code = reader.GetValueOrDefault<int>("LpuCode"),
+                        FullName = reader.GetValueOrDefault<string>("LpuName"),
+                        ShortName = reader.GetValueOrDefault<string>("LpuName")
+                    }
+                },
+                TargetLpu = new LpuInfo
+                {
+                    Id = reader.GetValueOrDefault<int>("TargetLpuCode"),
+                    Code = reader.GetValueOrDefault<int>("TargetLpuCode"),
+                    FullName = reader.GetValueOrDefault<string>("TargetLpuName"),
+                    ShortName = reader.GetValueOrDefault<string>("TargetLpuName")
+                },
+                Specialization = new SpecializationInfo
+                {
+                    Id = reader.GetValueOrDefault<int>("SpecializationId"),
+                    Value = reader.GetValueOrDefault<string>("SpecializationName")
+                },
+                Type = (Enums.ReferralType)reader.GetValueOrDefault<int>("Type"),
+                Reason = reader.GetValueOrDefault<string>("Reason"),
+                MKB = reader.GetValueOrDefault<string>("MKB"),
+                BenefitId = reader.GetValueOrDefault<int>("BenefitId"),
+                SourceLpuCardNumber = reader.GetValueOrDefault<string>("SourceLpuCardNumber"),
+                SocialStatusId = reader.GetValueOrDefault<int>("SocialStatusId"),
+                Patient = GetPatientFromReader(reader),
+                State = new ReferralStateType
+                {
+                    Code = (Enums.CodeState)reader.GetValueOrDefault<int>("State"),
+                    Cause = reader.GetValueOrDefault<string>("StateCause")
+                },
+                RejectReason = reader.GetValueOrDefault<string>("RejectReason")
+            };
+
+            long? appointmentId = reader.GetValueOrDefault<long?>("AppointmentId");
+            if (appointmentId.HasValue)
+                referral.Appointment = new AppointmentInfo { Id = appointmentId.ToString() };
+
+            return referral;
+        }
+
+        /// <summary>
+        /// The patient of a referral or wait row: its Counter and LpuIn id, name and birth date.
+        /// </summary>
+        private static PatientInfo GetPatientFromReader(SqlDataReader reader)
+        {
+            var mitatoId = new MitatoId
+            {
+                Counter = reader.GetValueOrDefault<long>("PersonCounter"),
+                LpuIn = reader.GetValueOrDefault<int>("PersonLpuIn")
+            };
+
+            return new PatientInfo
+            {
+                Id = mitatoId.ToString(),
+                FirstName = reader.GetValueOrDefault<string>("PersonFirstName"),
+                LastName = reader.GetValueOrDefault<string>("PersonLastName"),
+                MiddleName = reader.GetValueOrDefault<string>("PersonMiddleName"),
+                BirthDate = reader.GetValueOrDefault<DateTime>("PersonBirthDate")
+            };
+        }
+
         public List<AppointmentInfo> GetAppointmentsByLpu(string lpuid, DateTime dateStart, DateTime dateEnd)
         {
+            _log.Info("[Get Appointments By Lpu]");
+            _log.InfoFormat("lpuid:{0}, dateStart: {1}, dateEnd: {2}", lpuid, dateStart, dateEnd);
+
             try
             {
-                return new List<AppointmentInfo>();
+                List<AppointmentInfo> appointmentsList = new List<AppointmentInfo>();
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_GetAppointmentsByLpu"))
+                    {
+                        cmd.Parameters.AddWithValue("@lpuid", lpuid);
+                        cmd.Parameters.AddWithValue("@dateStart", dateStart);
+                        cmd.Parameters.AddWithValue("@dateEnd", dateEnd);
+
+                        conn.Open();
+                        SqlDataReader reader = cmd.ExecuteReader();
+
+                        while (reader.Read())
+                        {
+                            appointmentsList.Add(GetAppointmentFromReader(reader));
+                        }
+                    }
+                }
+                return appointmentsList;
             }
             catch (SqlException ex)
             {
@@ -946,9 +1079,57 @@ namespace BrinoFen
 
         public List<Wait> GetWaitsByLpu(string lpuid, DateTime dateStart, DateTime dateEnd)
         {
+            _log.Info("[Get Waits By Lpu]");
+            _log.InfoFormat("lpuid:{0}, dateStart: {1}, dateEnd: {2}", lpuid, dateStart, dateEnd);
+
+            List<Wait> resultList = new List<Wait>();
+
             try
             {
-                return new List<Wait>();
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_GetWaitsByLpu"))
+                    {
+                        conn.Open();
+
+                        cmd.Parameters.AddWithValue("@lpuid", lpuid);
+                        cmd.Parameters.AddWithValue("@dateStart", dateStart);
+                        cmd.Parameters.AddWithValue("@dateEnd", dateEnd);
+
+                        SqlDataReader reader = cmd.ExecuteReader();
+                        while (reader.Read())
+                        {
+                            var wait = new Wait
+                            {
+                                Id = reader.GetValueOrDefault<int>("Id"),
+                                Patient = GetPatientFromReader(reader),
+                                DateFrom = reader.GetValueOrDefault<DateTime>("DateFrom"),
+                                DateTill = reader.GetValueOrDefault<DateTime>("DateTill"),
+                                TimeFrom = reader.GetValueOrDefault<DateTime>("TimeFrom"),
+                                TimeTill = reader.GetValueOrDefault<DateTime>("TimeTill"),
+                                Specialization = new SpecializationInfo
+                                {
+                                    Id = reader.GetValueOrDefault<int>("SpecializationId"),
+                                    Value = reader.GetValueOrDefault<string>("SpecializationName")
+                                },
+                                Staff = new MedicalStaffInfo { Code = reader.GetValueOrDefault<int>("StaffId").ToString() },
+                                // Weekdays arrive as a comma-separated list of Enums.Day numbers.
+                                Weekdays = reader.GetValueOrDefault<string>("Weekdays")
+                                    .Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                                    .Select(d => (Enums.Day)int.Parse(d)).ToList(),
+                                State = (Enums.WaitState)reader.GetValueOrDefault<int>("State")
+                            };
+
+                            long? appointmentId = reader.GetValueOrDefault<long?>("AppointmentId");
+                            if (appointmentId.HasValue)
+                                wait.Appointment = new AppointmentInfo { Id = appointmentId.ToString() };
+
+                            resultList.Add(wait);
+                        }
+                    }
+                }
+
+                return resultList;
             }
             catch (SqlException ex)
             {
@@ -1207,10 +1388,68 @@ namespace BrinoFen
 
         public List<TeleconRequest> GetTeleconRequestsByLpu(string lpuid, DateTime dateStart, DateTime dateEnd)
         {
+            _log.Info("[Get Telecon Requests By Lpu]");
+            _log.InfoFormat("lpuid:{0}, dateStart: {1}, dateEnd: {2}", lpuid, dateStart, dateEnd);
+
+            List<TeleconRequest> resultList = new List<TeleconRequest>();
+
             try
             {
-                // Returns an empty list without a database call.
-                return new List<TeleconRequest>();
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_GetTeleconRequestsByLpu"))
+                    {
+                        conn.Open();
+
+                        cmd.Parameters.AddWithValue("@lpuid", lpuid);
+                        cmd.Parameters.AddWithValue("@dateStart", dateStart);
+                        cmd.Parameters.AddWithValue("@dateEnd", dateEnd);
+
+                        SqlDataReader reader = cmd.ExecuteReader();
+                        while (reader.Read())
+                        {
+                            resultList.Add(new TeleconRequest
+                            {
+                                Id = reader.GetValueOrDefault<int>("Id"),
+                                TeleconId = reader.GetValueOrDefault<int>("TeleconId"),
+                                Staff = new MedicalStaffInfo
+                                {
+                                    Code = reader.GetValueOrDefault<string>("StaffCode"),
+                                    Lpu = new LpuInfo
+                                    {
+                                        Id = reader.GetValueOrDefault<int>("StaffLpuCode"),
+                                        Code = reader.GetValueOrDefault<int>("StaffLpuCode")
+                                    }
+                                },
+                                Name = reader.GetValueOrDefault<string>("Name"),
+                                Description = reader.GetValueOrDefault<string>("Description"),
+                                DateFrom = reader.GetValueOrDefault<DateTime>("DateFrom"),
+                                DateTill = reader.GetValueOrDefault<DateTime>("DateTill"),
+                                TimeFrom = reader.GetValueOrDefault<DateTime>("TimeFrom"),
+                                TimeTill = reader.GetValueOrDefault<DateTime>("TimeTill"),
+                                TargetLpu = new LpuInfo
+                                {
+                                    Id = reader.GetValueOrDefault<int>("TargetLpuCode"),
+                                    Code = reader.GetValueOrDefault<int>("TargetLpuCode"),
+                                    FullName = reader.GetValueOrDefault<string>("TargetLpuName"),
+                                    ShortName = reader.GetValueOrDefault<string>("TargetLpuName")
+                                },
+                                TargetSpecialization = new SpecializationInfo
+                                {
+                                    Id = reader.GetValueOrDefault<int>("TargetSpecializationId"),
+                                    Value = reader.GetValueOrDefault<string>("TargetSpecializationName")
+                                },
+                                TargetStaff = new MedicalStaffInfo { Code = reader.GetValueOrDefault<string>("TargetStaffCode") },
+                                RejectReason = reader.GetValueOrDefault<string>("RejectReason"),
+                                IsUrgent = reader.GetValueOrDefault<bool>("IsUrgent"),
+                                State = (Enums.TeleconState)reader.GetValueOrDefault<int>("State"),
+                                RegisteredAt = reader.GetValueOrDefault<DateTime>("RegisteredAt")
+                            });
+                        }
+                    }
+                }
+
+                return resultList;
             }
             catch (SqlException ex)
             {
@@ -1221,10 +1460,41 @@ namespace BrinoFen
         #endregion
         public Identificate CreateReferral(CreateReferralRequest request)
         {
+            _log.Info("[Create Referral]");
+            _log.InfoFormat("lpuid:{0}, targetLpuId: {1}, PatientBirthday: {2}, PatientDocumentNumber: {3}, PatientPolicyNumber: {4}",
+                request.LpuId, request.TargetLpuId, request.PatientBirthday, request.PatientDocumentNumber, request.PatientPolicyNumber);
+
+            Identificate resultIdent = new Identificate();
+
             try
             {
-                // Returns the same fixed id for every request. Nothing is stored.
-                return new Identificate() { Id = "123" };
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_CreateReferral"))
+                    {
+                        conn.Open();
+
+                        cmd.Parameters.AddWithValue("@lpuid", request.LpuId);
+                        cmd.Parameters.AddWithValue("@staffId", request.StaffId);
+                        cmd.Parameters.AddWithValue("@targetLpuId", request.TargetLpuId);
+                        cmd.Parameters.AddWithValue("@type", (int)request.Type);
+                        cmd.Parameters.AddWithValue("@targetSpecializationId", request.TargetSpecializationId);
+                        cmd.Parameters.AddWithValue("@PatientPolicyNumber", request.PatientPolicyNumber);
+                        cmd.Parameters.AddWithValue("@PatientDocumentNumber", Convert.ToInt64(request.PatientDocumentNumber));
+                        cmd.Parameters.AddWithValue("@PatientBirthday", request.PatientBirthday);
+                        cmd.Parameters.AddWithValue("@mkb", request.MKB);
+                        cmd.Parameters.AddWithValue("@reason", request.Reason);
+                        cmd.Parameters.AddWithValue("@sourceLpuCardNumber", request.SourceLpuCardNumber);
+                        cmd.Parameters.AddWithValue("@socialStatusId", request.SocialStatusId);
+                        cmd.Parameters.AddWithValue("@benefitId", request.BenefitId);
+
+                        SqlDataReader reader = cmd.ExecuteReader();
+                        if (reader.Read())
+                            resultIdent.Id = reader.GetValueOrDefault<int>("Id").ToString();
+                    }
+                }
+
+                return resultIdent;
             }
             catch (SqlException ex)
             {
@@ -1233,12 +1503,34 @@ namespace BrinoFen
             }
         }
 
+        /// <summary>
+        /// Result is false, with the reason, when the referral is unknown or no longer New.
+        /// </summary>
         public ResultType DeclineReferral(DeclineReferralRequest request)
         {
+            _log.Info("[Decline Referral]");
+            _log.InfoFormat("id:{0}, rejectReason: {1}", request.Id, request.RejectReason);
+
             try
             {
-                // Always reports success without doing any work.
-                return new ResultType() { Result = true };
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_DeclineReferral"))
+                    {
+                        conn.Open();
+
+                        cmd.Parameters.AddWithValue("@id", request.Id);
+                        cmd.Parameters.AddWithValue("@rejectReason", request.RejectReason);
+
+                        SqlDataReader reader = cmd.ExecuteReader();
+                        reader.Read();
+                        return new ResultType
+                        {
+                            Result = reader.GetValueOrDefault<bool>("Result"),
+                            Reason = reader.GetValueOrDefault<string>("Reason")
+                        };
+                    }
+                }
             }
             catch (SqlException ex)
             {
@@ -1247,12 +1539,34 @@ namespace BrinoFen
             }
         }
 
+        /// <summary>
+        /// Result is false, with the reason, when the referral is unknown or no longer New.
+        /// </summary>
         public ResultType DistributeReferral(DistributeReferralRequest request)
         {
+            _log.Info("[Distribute Referral]");
+            _log.InfoFormat("id:{0}, appointmentId: {1}", request.Id, request.AppontmentId);
+
             try
             {
-                // Always reports failure with a fixed reason. Nothing is read or written.
-                return new ResultType() { Result = false, Reason = "ghbxbyds" };
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_DistributeReferral"))
+                    {
+                        conn.Open();
+
+                        cmd.Parameters.AddWithValue("@id", request.Id);
+                        cmd.Parameters.AddWithValue("@appointmentId", request.AppontmentId);
+
+                        SqlDataReader reader = cmd.ExecuteReader();
+                        reader.Read();
+                        return new ResultType
+                        {
+                            Result = reader.GetValueOrDefault<bool>("Result"),
+                            Reason = reader.GetValueOrDefault<string>("Reason")
+                        };
+                    }
+                }
             }
             catch (SqlException ex)
             {
@@ -1262,10 +1576,41 @@ namespace BrinoFen
         }
         public Identificate CreateWait(CreateWaitRequest request)
         {
+            _log.Info("[Create Wait]");
+            _log.InfoFormat("lpuid:{0}, PatientBirthday: {1}, PatientDocumentNumber: {2}, PatientPolicyNumber: {3}",
+                request.LpuId, request.PatientBirthday, request.PatientDocumentNumber, request.PatientPolicyNumber);
+
+            Identificate resultIdent = new Identificate();
+
             try
             {
-                // Returns the same fixed id for every request. Nothing is stored.
-                return new Identificate() { Id = "123" };
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_CreateWait"))
+                    {
+                        conn.Open();
+
+                        cmd.Parameters.AddWithValue("@lpuid", request.LpuId);
+                        cmd.Parameters.AddWithValue("@PatientPolicyNumber", request.PatientPolicyNumber);
+                        cmd.Parameters.AddWithValue("@PatientDocumentNumber", Convert.ToInt64(request.PatientDocumentNumber));
+                        cmd.Parameters.AddWithValue("@PatientBirthday", request.PatientBirthday);
+                        cmd.Parameters.AddWithValue("@dateFrom", request.DateFrom);
+                        cmd.Parameters.AddWithValue("@dateTill", request.DateTill);
+                        cmd.Parameters.AddWithValue("@timeFrom", request.TimeFrom);
+                        cmd.Parameters.AddWithValue("@timeTill", request.TimeTill);
+                        cmd.Parameters.AddWithValue("@specializationId", request.SpecializationId);
+                        cmd.Parameters.AddWithValue("@staffId", request.StaffId);
+                        // Weekdays go as a comma-separated list of Enums.Day numbers.
+                        cmd.Parameters.AddWithValue("@weekdays",
+                            string.Join(",", (request.Weekdays ?? new List<Enums.Day>()).Select(d => (int)d)));
+
+                        SqlDataReader reader = cmd.ExecuteReader();
+                        if (reader.Read())
+                            resultIdent.Id = reader.GetValueOrDefault<int>("Id").ToString();
+                    }
+                }
+
+                return resultIdent;
             }
             catch (SqlException ex)
             {
@@ -1275,19 +1620,61 @@ namespace BrinoFen
         }
 
         /// <summary>
-        /// Does nothing. The request is ignored.
+        /// An unknown id is a database error.
         /// </summary>
         public void DeleteWait(DeleteWaitRequest request)
         {
+            _log.Info("[Delete Wait]");
+            _log.InfoFormat("id:{0}, rejectReason: {1}", request.Id, request.RejectReason);
 
+            try
+            {
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_DeleteWait"))
+                    {
+                        cmd.Parameters.AddWithValue("@id", request.Id);
+                        cmd.Parameters.AddWithValue("@rejectReason", request.RejectReason);
+
+                        conn.Open();
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (SqlException ex)
+            {
+                _log.ErrorFormat("[Delete Wait].Error: {0}", ex.Message);
+                throw new Exception(ex.Message);
+            }
         }
 
         /// <summary>
-        /// Does nothing. The request is ignored.
+        /// An unknown id is a database error.
         /// </summary>
         public void ActivateWait(ActivateWaitRequest request)
         {
+            _log.Info("[Activate Wait]");
+            _log.InfoFormat("id:{0}, appointmentId: {1}", request.Id, request.AppontmentId);
 
+            try
+            {
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_ActivateWait"))
+                    {
+                        cmd.Parameters.AddWithValue("@id", request.Id);
+                        cmd.Parameters.AddWithValue("@appointmentId", request.AppontmentId);
+
+                        conn.Open();
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (SqlException ex)
+            {
+                _log.ErrorFormat("[Activate Wait].Error: {0}", ex.Message);
+                throw new Exception(ex.Message);
+            }
         }
 
         public Identificate CreateHomeCall(CreateHomeCallRequest request)
@@ -1395,19 +1782,60 @@ namespace BrinoFen
         }
 
         /// <summary>
-        /// Does nothing. The request is ignored.
+        /// An unknown id is a database error.
         /// </summary>
         public void AcceptTeleconRequest(AcceptTeleconRequestRequest request)
         {
+            _log.Info("[Accept Telecon Request]");
+            _log.InfoFormat("id:{0}", request.Id);
 
+            try
+            {
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_AcceptTeleconRequest"))
+                    {
+                        cmd.Parameters.AddWithValue("@id", request.Id);
+
+                        conn.Open();
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (SqlException ex)
+            {
+                _log.ErrorFormat("[Accept Telecon Request].Error: {0}", ex.Message);
+                throw new Exception(ex.Message);
+            }
         }
 
         /// <summary>
-        /// Does nothing. The request is ignored.
+        /// An unknown id is a database error.
         /// </summary>
         public void DeclineTeleconRequest(DeclineTeleconRequestRequest request)
         {
+            _log.Info("[Decline Telecon Request]");
+            _log.InfoFormat("id:{0}, reason: {1}", request.Id, request.Reason);
 
+            try
+            {
+                using (SqlConnection conn = new SqlConnection(GetMainDBConnectionString()))
+                {
+                    using (SqlCommand cmd = CreateCommand(conn, "oc_DeclineTeleconRequest"))
+                    {
+                        cmd.Parameters.AddWithValue("@id", request.Id);
+                        cmd.Parameters.AddWithValue("@reason", request.Reason);
+
+                        conn.Open();
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (SqlException ex)
+            {
+                _log.ErrorFormat("[Decline Telecon Request].Error: {0}", ex.Message);
+                throw new Exception(ex.Message);
+            }
         }
 
         /// <summary>
