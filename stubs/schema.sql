@@ -417,9 +417,11 @@ CREATE VIEW referral_row AS
            r.social_status_id AS SocialStatusId, p.counter AS PersonCounter, p.lpu_in AS PersonLpuIn,
            p.first_name AS PersonFirstName, p.last_name AS PersonLastName, p.middle_name AS PersonMiddleName,
            p.birth_date::timestamp AS PersonBirthDate, r.state AS State, r.state_cause AS StateCause,
-           r.reject_reason AS RejectReason, r.appointment_id AS AppointmentId, r.created_date AS CreatedDate
+           r.reject_reason AS RejectReason, a.counter AS AppointmentCounter, a.lpu_in AS AppointmentLpuIn,
+           a.state AS AppointmentState, r.created_date AS CreatedDate
     FROM referral r JOIN lpu l ON l.lpu_code = r.lpu_code JOIN lpu t ON t.lpu_code = r.target_lpu_code
-         JOIN patient p ON p.counter = r.patient_counter AND p.lpu_in = r.patient_lpu_in;
+         JOIN patient p ON p.counter = r.patient_counter AND p.lpu_in = r.patient_lpu_in
+         LEFT JOIN LATERAL (SELECT * FROM appointment WHERE counter = r.appointment_id LIMIT 1) a ON true;
 
 CREATE FUNCTION oc_GetReferralsByLpu(lpuid int, dateStart timestamp, dateEnd timestamp)
 RETURNS SETOF referral_row LANGUAGE sql AS $$
@@ -459,6 +461,8 @@ BEGIN
         RETURN QUERY SELECT false, 'Направление не найдено';
     ELSIF current <> 0 THEN
         RETURN QUERY SELECT false, 'Направление уже обработано';
+    ELSIF appointmentId IS NOT NULL AND NOT EXISTS (SELECT 1 FROM appointment WHERE counter = appointmentId) THEN
+        RETURN QUERY SELECT false, 'Запись не найдена';
     ELSE
         UPDATE referral SET state = newState, state_cause = cause, reject_reason = cause,
                             appointment_id = coalesce(appointmentId, referral.appointment_id)
@@ -500,12 +504,13 @@ CREATE FUNCTION oc_GetWaitsByLpu(lpuid int, dateStart timestamp, dateEnd timesta
 RETURNS TABLE (Id int, PersonCounter bigint, PersonLpuIn int, PersonFirstName text, PersonLastName text,
                PersonMiddleName text, PersonBirthDate timestamp, DateFrom timestamp, DateTill timestamp,
                TimeFrom timestamp, TimeTill timestamp, SpecializationId int, SpecializationName text, StaffId int,
-               Weekdays text, AppointmentId bigint, State int)
+               Weekdays text, AppointmentCounter bigint, AppointmentLpuIn int, AppointmentState int, State int)
 LANGUAGE sql AS $$
     SELECT w.id, p.counter, p.lpu_in, p.first_name, p.last_name, p.middle_name, p.birth_date, w.date_from,
            w.date_till, w.time_from, w.time_till, w.specialization_id, spec_name(w.specialization_id), w.staff_id,
-           w.weekdays, w.appointment_id, w.state
+           w.weekdays, a.counter, a.lpu_in, a.state, w.state
     FROM wait w JOIN patient p ON p.counter = w.patient_counter AND p.lpu_in = w.patient_lpu_in
+         LEFT JOIN LATERAL (SELECT * FROM appointment WHERE counter = w.appointment_id LIMIT 1) a ON true
     WHERE w.lpu_code = lpuid AND w.date_from <= dateEnd AND w.date_till >= dateStart ORDER BY w.id $$;
 
 CREATE FUNCTION oc_DeleteWait(id int, rejectReason text DEFAULT NULL) RETURNS void LANGUAGE plpgsql AS $$
@@ -518,6 +523,9 @@ END $$;
 
 CREATE FUNCTION oc_ActivateWait(id int, appointmentId bigint) RETURNS void LANGUAGE plpgsql AS $$
 BEGIN
+    IF NOT EXISTS (SELECT 1 FROM appointment WHERE counter = appointmentId) THEN
+        RAISE EXCEPTION '1002;@appointmentId;oc_ActivateWait;appointment not found;appointmentNotFound';
+    END IF;
     UPDATE wait SET state = 3, appointment_id = appointmentId WHERE wait.id = oc_ActivateWait.id;
     IF NOT FOUND THEN
         RAISE EXCEPTION '1002;@id;oc_ActivateWait;wait not found;waitNotFound';

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using BrinoFen;
 using Xunit;
 
@@ -76,9 +78,12 @@ namespace Tests
 
             string distributed = CreateReferral("distribute");
             Assert.True(_service.DistributeReferral(Pass, new DistributeReferralRequest { Id = int.Parse(distributed), AppontmentId = 9001 }).Content.Result);
-            read = _service.GetReferral(Pass, distributed).Content;
+            GetReferralResponse response = _service.GetReferral(Pass, distributed);
+            new DataContractSerializer(typeof(GetReferralResponse)).WriteObject(Stream.Null, response);
+            read = response.Content;
             Assert.Equal(Enums.CodeState.Distributed, read.State.Code);
-            Assert.Equal("9001", read.Appointment.Id);
+            Assert.Equal("9001-1", read.Appointment.Id);
+            Assert.Equal(AppointmentInfo.AppointmentState.New, read.Appointment.State);
             Assert.False(_service.DeclineReferral(Pass, new DeclineReferralRequest { Id = 999999, RejectReason = "x" }).Content.Result);
         }
 
@@ -115,7 +120,7 @@ namespace Tests
             Assert.Equal(StatusQuery.OK, _service.ActivateWait(Pass, new ActivateWaitRequest { Id = activated, AppontmentId = 9002 }).Status);
             Assert.Equal(StatusQuery.OK, _service.DeleteWait(Pass, new DeleteWaitRequest { Id = deleted, RejectReason = "отказ" }).Status);
             Assert.Equal(Enums.WaitState.Activated, Waits().Single(w => w.Id == activated).State);
-            Assert.Equal("9002", Waits().Single(w => w.Id == activated).Appointment.Id);
+            Assert.Equal("9002-1", Waits().Single(w => w.Id == activated).Appointment.Id);
             Assert.Equal(Enums.WaitState.Canceled, Waits().Single(w => w.Id == deleted).State);
 
             var unknown = _service.DeleteWait(Pass, new DeleteWaitRequest { Id = 999999 });

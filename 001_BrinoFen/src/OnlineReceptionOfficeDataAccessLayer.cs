@@ -969,8 +969,7 @@ namespace BrinoFen
         }
 
         /// <summary>
-        /// A shared row mapper for referral result sets. Appointment is filled only once the
-        /// referral has been distributed.
+        /// A shared row mapper for referral result sets.
         /// </summary>
         private static Referral GetReferralFromReader(SqlDataReader reader)
         {
@@ -1012,14 +1011,28 @@ namespace BrinoFen
                     Code = (Enums.CodeState)reader.GetValueOrDefault<int>("State"),
                     Cause = reader.GetValueOrDefault<string>("StateCause")
                 },
-                RejectReason = reader.GetValueOrDefault<string>("RejectReason")
+                RejectReason = reader.GetValueOrDefault<string>("RejectReason"),
+                Appointment = GetLinkedAppointmentFromReader(reader)
             };
 
-            long? appointmentId = reader.GetValueOrDefault<long?>("AppointmentId");
-            if (appointmentId.HasValue)
-                referral.Appointment = new AppointmentInfo { Id = appointmentId.ToString() };
-
             return referral;
+        }
+
+        /// <summary>
+        /// The appointment a referral was distributed to or a wait activated with, or null.
+        /// </summary>
+        private static AppointmentInfo GetLinkedAppointmentFromReader(SqlDataReader reader)
+        {
+            long? counter = reader.GetValueOrDefault<long?>("AppointmentCounter");
+            if (!counter.HasValue)
+                return null;
+
+            var mitatoId = new MitatoId { Counter = counter.Value, LpuIn = reader.GetValueOrDefault<int>("AppointmentLpuIn") };
+            return new AppointmentInfo
+            {
+                Id = mitatoId.ToString(),
+                State = (AppointmentInfo.AppointmentState)reader.GetValueOrDefault<int>("AppointmentState")
+            };
         }
 
         /// <summary>
@@ -1117,12 +1130,9 @@ namespace BrinoFen
                                 Weekdays = reader.GetValueOrDefault<string>("Weekdays")
                                     .Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                                     .Select(d => (Enums.Day)int.Parse(d)).ToList(),
+                                Appointment = GetLinkedAppointmentFromReader(reader),
                                 State = (Enums.WaitState)reader.GetValueOrDefault<int>("State")
                             };
-
-                            long? appointmentId = reader.GetValueOrDefault<long?>("AppointmentId");
-                            if (appointmentId.HasValue)
-                                wait.Appointment = new AppointmentInfo { Id = appointmentId.ToString() };
 
                             resultList.Add(wait);
                         }
