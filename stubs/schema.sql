@@ -560,3 +560,20 @@ BEGIN
         RAISE EXCEPTION '1002;@id;oc_DeclineTeleconRequest;telecon request not found;teleconRequestNotFound';
     END IF;
 END $$;
+
+-- For the LorneTra libraries' example (examples/LibraryExample) ------------------------------------
+
+CREATE TABLE dictionary_value (id serial PRIMARY KEY, parent_id int, code text, value text NOT NULL);
+INSERT INTO dictionary_value (parent_id, code, value) VALUES (NULL, 'T', 'Терапия'), (1, 'T1', 'Участковая терапия'),
+    (NULL, 'S', 'Хирургия');
+
+CREATE FUNCTION usp_GetDictionaryValues() RETURNS TABLE (Id int, ParentId int, Code text, "Value" text)
+    LANGUAGE sql AS $$ SELECT id, parent_id, code, value FROM dictionary_value ORDER BY id $$;
+
+CREATE FUNCTION usp_AddDictionaryValue(value text DEFAULT NULL) RETURNS void LANGUAGE plpgsql AS $$
+BEGIN
+    IF coalesce(value, '') = '' THEN
+        RAISE EXCEPTION '1001;@value;usp_AddDictionaryValue;value is empty;valueIsEmpty';
+    END IF;
+    INSERT INTO dictionary_value (code, value) VALUES ('V' || (SELECT count(*) + 1 FROM dictionary_value), value);
+END $$;
