@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Text;
 using BrinoFen;
 using Xunit;
 
@@ -177,6 +180,9 @@ namespace Tests
             Assert.Equal(6, staffs.Content.Count);
             Assert.Equal("D101", staffs.Content[0].Staff.Code);
             Assert.Equal("12:00", staffs.Content[1].Schedule.Day.Intervals.Single().From);
+            var written = new MemoryStream();
+            new DataContractSerializer(typeof(GetHomeMedicalStaffsResponse)).WriteObject(written, staffs);
+            Assert.Contains("<From>12:00</From>", Encoding.UTF8.GetString(written.ToArray()));
         }
 
         [Fact]

@@ -490,10 +490,7 @@ namespace BrinoFen
     [Serializable]
     public class Shedule
     {
-        /// <summary>
-        /// Has no [DataMember], so under a data contract this property is left out of the
-        /// serialized output.
-        /// </summary>
+        [DataMember]
         public SheduleDay Day { get; set; }
     }
 }
