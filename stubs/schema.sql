@@ -198,6 +198,18 @@ LANGUAGE sql STABLE AS $$
     SELECT * FROM patient p
     WHERE p.birth_date = birthDate AND p.document_number = documentNumber AND p.policy_number = policyNumber $$;
 
+-- The patient found by birth date, document and policy; none is the coded error the caller names.
+CREATE FUNCTION require_patient(birthDate date, documentNumber bigint, policyNumber text, parameter text,
+                                procedure text) RETURNS patient LANGUAGE plpgsql STABLE AS $$
+DECLARE p patient;
+BEGIN
+    SELECT * INTO p FROM find_patient(birthDate, documentNumber, policyNumber);
+    IF NOT FOUND THEN
+        RAISE EXCEPTION '1002;%;%;patient not found;patientNotFound', parameter, procedure;
+    END IF;
+    RETURN p;
+END $$;
+
 CREATE FUNCTION oc_CheckPerson(lpuCode int, personBirthDate timestamp, documentNumber bigint DEFAULT NULL,
                                policyNumber text DEFAULT NULL, cardNumber text DEFAULT NULL)
 RETURNS TABLE (Counter bigint, LpuIn int, LpuKind int, PersonBirthDate timestamp, FirstName text,
@@ -311,10 +323,7 @@ CREATE FUNCTION oc_SurrogateMKAB(LPUCODE int, NDOC text, NPOLIS text, BIRTHDAY t
 LANGUAGE plpgsql AS $$
 DECLARE p patient;
 BEGIN
-    SELECT * INTO p FROM find_patient(BIRTHDAY::date, NDOC::bigint, NPOLIS);
-    IF NOT FOUND THEN
-        RAISE EXCEPTION '1002;@NDOC;oc_SurrogateMKAB;patient not found;patientNotFound';
-    END IF;
+    p := require_patient(BIRTHDAY::date, NDOC::bigint, NPOLIS, '@NDOC', 'oc_SurrogateMKAB');
     INSERT INTO card
     SELECT LPUCODE || '-' || p.counter, p.counter, p.lpu_in, LPUCODE
     WHERE NOT EXISTS (SELECT 1 FROM card c WHERE c.patient_counter = p.counter AND c.patient_lpu_in = p.lpu_in
@@ -345,10 +354,7 @@ CREATE FUNCTION oc_CreateHomeCall(lpucode int, DATEVISIT timestamp, PatientPolic
 RETURNS TABLE (counter bigint, lpuInout int, id bigint, id_lpuin int) LANGUAGE plpgsql AS $$
 DECLARE p patient;
 BEGIN
-    SELECT * INTO p FROM find_patient(PatientBirthday::date, PatientDocumentNumber, PatientPolicyNumber);
-    IF NOT FOUND THEN
-        RAISE EXCEPTION '1002;@PatientDocumentNumber;oc_CreateHomeCall;patient not found;patientNotFound';
-    END IF;
+    p := require_patient(PatientBirthday::date, PatientDocumentNumber, PatientPolicyNumber, '@PatientDocumentNumber', 'oc_CreateHomeCall');
     RETURN QUERY
     INSERT INTO home_call (call_lpu_in, lpu_code, doctor_code, visit_date, patient_counter, patient_lpu_in, additions)
     VALUES (lpucode, lpucode, DRCODE, DATEVISIT, p.counter, p.lpu_in, Additions)
@@ -439,10 +445,7 @@ CREATE FUNCTION oc_CreateReferral(lpuid int, staffId int, targetLpuId int, type 
 RETURNS TABLE (Id int) LANGUAGE plpgsql AS $$
 DECLARE p patient;
 BEGIN
-    SELECT * INTO p FROM find_patient(PatientBirthday::date, PatientDocumentNumber, PatientPolicyNumber);
-    IF NOT FOUND THEN
-        RAISE EXCEPTION '1002;@PatientDocumentNumber;oc_CreateReferral;patient not found;patientNotFound';
-    END IF;
+    p := require_patient(PatientBirthday::date, PatientDocumentNumber, PatientPolicyNumber, '@PatientDocumentNumber', 'oc_CreateReferral');
     RETURN QUERY
     INSERT INTO referral (lpu_code, staff_id, target_lpu_code, type, specialization_id, patient_counter,
                           patient_lpu_in, mkb, reason, source_lpu_card_number, social_status_id, benefit_id)
@@ -488,10 +491,7 @@ CREATE FUNCTION oc_CreateWait(lpuid int, PatientPolicyNumber text, PatientDocume
 RETURNS TABLE (Id int) LANGUAGE plpgsql AS $$
 DECLARE p patient;
 BEGIN
-    SELECT * INTO p FROM find_patient(PatientBirthday::date, PatientDocumentNumber, PatientPolicyNumber);
-    IF NOT FOUND THEN
-        RAISE EXCEPTION '1002;@PatientDocumentNumber;oc_CreateWait;patient not found;patientNotFound';
-    END IF;
+    p := require_patient(PatientBirthday::date, PatientDocumentNumber, PatientPolicyNumber, '@PatientDocumentNumber', 'oc_CreateWait');
     RETURN QUERY
     INSERT INTO wait (lpu_code, patient_counter, patient_lpu_in, date_from, date_till, time_from, time_till,
                       specialization_id, staff_id, weekdays)

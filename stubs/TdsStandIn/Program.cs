@@ -60,6 +60,7 @@ namespace TdsStandIn
         const byte TabularResult = 0x04;
         const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10;
         static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+        static readonly string[] NoOutputs = new string[0];
 
         readonly TcpClient _client;
         readonly NetworkStream _stream;
@@ -272,11 +273,11 @@ namespace TdsStandIn
             {
                 do
                 {
-                    long rows = WriteResult(reader, w);
-                    Done(w, 0xFD, DoneMore | DoneCount, rows);
+                    WriteResult(reader, w, 0xFD, NoOutputs, null);
                 } while (reader.NextResult());
             }
-            SetLastDoneFinal(w);
+            // The last DONE of a batch carries no DONE_MORE.
+            w.ClearMoreAt(w.LastDone + 1);
         }
 
         void Rpc(byte[] message, TdsWriter w)
@@ -325,7 +326,7 @@ namespace TdsStandIn
                         else if (!(reader.FieldCount == 1 && reader.GetDataTypeName(0) == "void"))
                         {
                             var outputNames = parameters.Where(p => p.IsOutput).Select(p => p.Name).ToList();
-                            WriteProcedureResult(reader, w, outputNames, outputs);
+                            WriteResult(reader, w, 0xFF, outputNames, outputs);
                         }
                     }
                     // A procedure returning several result sets returns a cursor for each.
@@ -333,10 +334,7 @@ namespace TdsStandIn
                     {
                         using (var fetch = new NpgsqlCommand("FETCH ALL FROM \"" + cursor.Replace("\"", "\"\"") + "\"", _pg, transaction))
                         using (var reader = fetch.ExecuteReader())
-                        {
-                            long rows = WriteResult(reader, w);
-                            Done(w, 0xFF, DoneMore | DoneCount, rows);
-                        }
+                            WriteResult(reader, w, 0xFF, NoOutputs, null);
                     }
                 }
                 if (ownTransaction)
@@ -379,56 +377,36 @@ namespace TdsStandIn
         }
 
         /// <summary>
-        /// Columns named as output parameters fill those; the others, if any, make a result set.
+        /// Writes a result set and its DONE token. Columns named as output parameters fill those
+        /// instead, and a row of output parameters alone makes no result set.
         /// </summary>
-        static void WriteProcedureResult(NpgsqlDataReader reader, TdsWriter w, List<string> outputNames,
-                                         Dictionary<string, object> outputs)
+        static void WriteResult(NpgsqlDataReader reader, TdsWriter w, byte doneToken, ICollection<string> outputNames,
+                                Dictionary<string, object> outputs)
         {
-            var columns = Enumerable.Range(0, reader.FieldCount)
-                .Where(i => !outputNames.Contains(reader.GetName(i), StringComparer.OrdinalIgnoreCase)).ToList();
-            if (columns.Count == reader.FieldCount || columns.Count == 0)
+            if (reader.FieldCount == 0)
             {
-                if (columns.Count == 0)
-                {
-                    if (reader.Read())
-                        for (int i = 0; i < reader.FieldCount; i++)
-                            outputs[reader.GetName(i)] = reader.IsDBNull(i) ? null : reader.GetValue(i);
-                    return;
-                }
-                long count = WriteResult(reader, w);
-                Done(w, 0xFF, DoneMore | DoneCount, count);
+                Done(w, doneToken, DoneMore | DoneCount, Math.Max(reader.RecordsAffected, 0));
                 return;
             }
-            var types = WriteColumns(reader, w, columns);
+            var columns = Enumerable.Range(0, reader.FieldCount)
+                .Where(i => !outputNames.Contains(reader.GetName(i), StringComparer.OrdinalIgnoreCase)).ToList();
+            byte[] types = columns.Count > 0 ? WriteColumns(reader, w, columns) : null;
             long rows = 0;
             while (reader.Read())
             {
-                w.U8(0xD1);
-                for (int c = 0; c < columns.Count; c++)
-                    w.Value(types[c], 0, reader.IsDBNull(columns[c]) ? null : reader.GetValue(columns[c]));
+                if (types != null)
+                {
+                    w.U8(0xD1);
+                    for (int c = 0; c < columns.Count; c++)
+                        w.Value(types[c], 0, reader.IsDBNull(columns[c]) ? null : reader.GetValue(columns[c]));
+                }
                 for (int i = 0; i < reader.FieldCount; i++)
                     if (!columns.Contains(i))
                         outputs[reader.GetName(i)] = reader.IsDBNull(i) ? null : reader.GetValue(i);
                 rows++;
             }
-            Done(w, 0xFF, DoneMore | DoneCount, rows);
-        }
-
-        static long WriteResult(NpgsqlDataReader reader, TdsWriter w)
-        {
-            if (reader.FieldCount == 0)
-                return reader.RecordsAffected < 0 ? 0 : reader.RecordsAffected;
-            var columns = Enumerable.Range(0, reader.FieldCount).ToList();
-            var types = WriteColumns(reader, w, columns);
-            long rows = 0;
-            while (reader.Read())
-            {
-                w.U8(0xD1);
-                for (int c = 0; c < columns.Count; c++)
-                    w.Value(types[c], 0, reader.IsDBNull(c) ? null : reader.GetValue(c));
-                rows++;
-            }
-            return rows;
+            if (types != null)
+                Done(w, doneToken, DoneMore | DoneCount, rows);
         }
 
         /// <summary>Writes COLMETADATA and gives each column's TDS type.</summary>
@@ -508,12 +486,6 @@ namespace TdsStandIn
         {
             w.LastDone = w.Length;
             return w.U8(token).U16(status).U16(0).I64(rows);
-        }
-
-        /// <summary>Clears DONE_MORE on the last DONE of a batch.</summary>
-        static void SetLastDoneFinal(TdsWriter w)
-        {
-            w.ClearMoreAt(w.LastDone + 1);
         }
     }
 }
