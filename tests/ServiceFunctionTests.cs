@@ -35,6 +35,9 @@ namespace Tests
             Assert.Equal(LpuInfo.CreateTimeCard.Normal, byCode[3].IsCreateAmbCard);
             Assert.Equal(LpuInfo.CreateTimeCard.NotAvailable, byCode[1].IsCreateAmbCard);
             Assert.Equal(LpuInfo.LpuKind.Dispanser, byCode[4].Kind);
+            DateTime windowEnd = Constants.MaxPeriod;
+            System.Threading.Thread.Sleep(20);
+            Assert.True(Constants.MaxPeriod > windowEnd);
         }
 
         [Fact]
@@ -131,6 +134,8 @@ namespace Tests
             Assert.Equal("a@example.org", read.Content.Email);
             Assert.Equal("D101", read.Content.Staff.Code);
             Assert.Equal(AppointmentInfo.AppointmentState.New, read.Content.State);
+            read.Content.State = AppointmentInfo.AppointmentState.NewButCannotRefused;
+            Assert.Equal("активный, удалить нельзя", read.Content.GetStateString());
 
             var again = _service.CreateNewAppointment(Pass, slot.Id, "501-1", null, null);
             Assert.Equal(StatusQuery.IncorrectRequest, again.Status);

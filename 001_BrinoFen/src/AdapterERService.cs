@@ -32,7 +32,7 @@ namespace BrinoFen
                 try
                 {
                     OnlineReceptionOfficeDataAccessLayer data = new OnlineReceptionOfficeDataAccessLayer();
-                    // The clinic list is limited to the fixed period from Constants.MinPeriod to
+                    // The clinic list is limited to the period from Constants.MinPeriod to
                     // Constants.MaxPeriod. Callers cannot choose the range.
                     result.Content = data.GetLpuList(Constants.MinPeriod, Constants.MaxPeriod);
                     // A null result from the data layer means NO. An empty list is still non-null

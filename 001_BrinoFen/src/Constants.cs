@@ -14,10 +14,9 @@ namespace BrinoFen
         public const int ChildrenAgeUntil = 18;
 
         /// <summary>
-        /// These values are set once, on first use of the class, so the window never moves
-        /// afterwards.
+        /// These values are read afresh on each use, so the window moves with the clock.
         /// </summary>
-        public static DateTime MinPeriod = DateTime.Now;
-        public static DateTime MaxPeriod = DateTime.Now.AddDays(28);
+        public static DateTime MinPeriod { get { return DateTime.Now; } }
+        public static DateTime MaxPeriod { get { return DateTime.Now.AddDays(28); } }
     }
 }

@@ -78,13 +78,15 @@ namespace BrinoFen
                     return "обслужен";
                 case AppointmentState.Expired:
                     return "просрочен";
+                case AppointmentState.NewButCannotRefused:
+                    return "активный, удалить нельзя";
                 case AppointmentState.RegCanceled:
                     return "отменён регистратурой";
                 case AppointmentState.Changed:
                     return "изменён";
                 default:
-                    // This branch covers NewButCannotRefused and any value with no named member,
-                    // including 0. All of them yield an empty string.
+                    // This branch covers any value with no named member, including 0. All of them
+                    // yield an empty string.
                     return string.Empty;
             }
         }
