@@ -3,8 +3,8 @@ using System;
 namespace LorneTra.GeneralScope.DB
 {
     /// <summary>
-    /// Argument error for an empty parameter; the two constructors pass different localization
-    /// keys.
+    /// Argument error for an empty parameter; both constructors pass the empty-argument
+    /// localization key.
     /// </summary>
     public class DBArgumentEmptyException : DBArgumentException
     {
@@ -14,7 +14,7 @@ namespace LorneTra.GeneralScope.DB
         }
 
         public DBArgumentEmptyException(string message, string parameter, int errorCode)
-            : base(message, parameter, errorCode, "database_error_argumentIsInvalid")
+            : base(message, parameter, errorCode, "database_error_emptyArgument")
         {
         }
     }

@@ -152,7 +152,7 @@ namespace LorneTra.GeneralScope.DB
             // Severity comes from the classified type, not the raw code, so unknown codes in a
             // range log at that range's level.
             int errorCode = (int) _type;
-            string message = string.Format("Code: {0}, Type: {1}, ContextName:{2}, Message: {3}", errorCode, _type,
+            string message = string.Format("Code: {0}, Type: {1}, ContextName:{2}, Message: {3}", _errorCode, _type,
                                            ContextName, _message);
             if (errorCode < 0x3E8)
             {
